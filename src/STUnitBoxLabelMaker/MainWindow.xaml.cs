@@ -1361,6 +1361,10 @@ namespace STUnitBoxLabelMaker
 		{
 			this.RunCmd("copy \"" + targetFile + "\" LPT1");
 		}
+		private void RePrint_Click(object sender, RoutedEventArgs e)
+		{
+			this.PrintPrn(Environment.CurrentDirectory + "\\toPrint.prn");
+		}
 		private void GetYearCode()
 		{
 		}

@@ -58,6 +58,12 @@ namespace STUnitBoxLabelMaker
         private void AddId_Click(object sender, RoutedEventArgs e) {
             DoAddId();
         }
+
+        private void InitIndex_Click(object sender, RoutedEventArgs e)
+        {
+            if (new InitForm(mainWindow).ShowDialog() == true)
+                ReadOption();
+        }
         /**************************************************************************/
         /*  Configuration파일에서 옵션값 : default 읽기                           */
         void ReadOption()
