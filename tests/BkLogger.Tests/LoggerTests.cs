@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using BkLogger;
 using Xunit;
 
@@ -9,13 +8,12 @@ namespace BkLogger.Tests
 {
     public class LoggerTests
     {
-        // Every line of every log file under the working folder's Logs, with the file's name.
-        private static string[] LinesEndingWith(string text, out string[] fileNames)
+        // The lines ending with text in the log files under the working folder's Logs, each with
+        // its file's name.
+        private static (string File, string Line)[] LinesEndingWith(string text)
         {
             var files = Directory.GetFiles(Path.Combine(Environment.CurrentDirectory, "Logs"), "*.log");
-            var hits = files.SelectMany(f => File.ReadAllLines(f).Where(l => l.EndsWith(text)).Select(l => new { f, l })).ToArray();
-            fileNames = hits.Select(h => Path.GetFileName(h.f)).ToArray();
-            return hits.Select(h => h.l).ToArray();
+            return files.SelectMany(f => File.ReadAllLines(f).Where(l => l.EndsWith(text)).Select(l => (Path.GetFileName(f), l))).ToArray();
         }
 
         [Fact]
@@ -25,16 +23,15 @@ namespace BkLogger.Tests
             Logger.Instance.Info("info " + marker);
             Logger.Instance.Error("error " + marker);
 
-            string[] names;
-            string[] info = LinesEndingWith("info " + marker, out names);
+            var info = LinesEndingWith("info " + marker);
             Assert.Single(info);
-            Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2} \[Info\] info " + marker + "$", info[0]);
-            Assert.Matches(@"^\d{8}-\d{2}\.log$", names[0]);
-            Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), names[0].Substring(0, 8));
+            Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2} \[Info\] info " + marker + "$", info[0].Line);
+            Assert.Matches(@"^\d{8}-\d{2}\.log$", info[0].File);
+            Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), info[0].File.Substring(0, 8));
 
-            string[] error = LinesEndingWith("error " + marker, out names);
+            var error = LinesEndingWith("error " + marker);
             Assert.Single(error);
-            Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2} \[Error\] error " + marker + "$", error[0]);
+            Assert.Matches(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2} \[Error\] error " + marker + "$", error[0].Line);
         }
 
         [Fact]
@@ -54,11 +51,10 @@ namespace BkLogger.Tests
                 Logger.Instance.SetLogLevel(15);
             }
 
-            string[] names;
-            Assert.Empty(LinesEndingWith("debug " + marker, out names));
-            Assert.Empty(LinesEndingWith("info " + marker, out names));
-            Assert.Single(LinesEndingWith("[Warn] warn " + marker, out names));
-            Assert.Single(LinesEndingWith("[Error] error " + marker, out names));
+            Assert.Empty(LinesEndingWith("debug " + marker));
+            Assert.Empty(LinesEndingWith("info " + marker));
+            Assert.Single(LinesEndingWith("[Warn] warn " + marker));
+            Assert.Single(LinesEndingWith("[Error] error " + marker));
         }
     }
 }
