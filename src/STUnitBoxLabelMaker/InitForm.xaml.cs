@@ -23,16 +23,16 @@ namespace STUnitBoxLabelMaker
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            if (int.Parse(txtIndexMin.Text) <= 0)
+            if (!int.TryParse(txtIndexMin.Text, out int indexMin) || indexMin <= 0)
             {
                 BKMessageBox.ShowDialog("The minimum value must be greater than 0!");
                 return;
             }
 
-            // Only zero is rejected here. The maximum is not compared with the minimum.
-            if (int.Parse(txtIndexMax.Text) == 0)
+            // Only zero or a non-number is rejected here. The maximum is not compared with the minimum.
+            if (!int.TryParse(txtIndexMax.Text, out int indexMax) || indexMax == 0)
             {
-                BKMessageBox.ShowDialog("The maximum value must not be zero!");
+                BKMessageBox.ShowDialog("The maximum value must be a number other than zero!");
                 return;
             }
 
