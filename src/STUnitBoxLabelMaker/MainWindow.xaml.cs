@@ -111,6 +111,9 @@ namespace STUnitBoxLabelMaker
 				sqlCommand.Parameters.AddWithValue("@param1", this.LOT);
 				try
 				{
+					// The table is locked while rows are added, because the UI thread adds
+					// confirmed units to it at the same time.
+					lock (this.UnitLabelTable)
 					using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
 					{
 						while (sqlDataReader.Read())
@@ -145,6 +148,7 @@ namespace STUnitBoxLabelMaker
 				string text2 = "";
 				// Public keys are fetched per row after the reader is closed, because the one
 				// connection cannot run a second reader while the first is open.
+				lock (this.UnitLabelTable)
 				for (int i = 0; i < this.UnitLabelTable.Rows.Count; i++)
 				{
 					string strSN = this.UnitLabelTable.Rows[i]["Serial Number"].ToString();
@@ -153,6 +157,7 @@ namespace STUnitBoxLabelMaker
 						this.UnitLabelTable.Rows[i]["ED25519 PublicKey (BASE64)"] = text2;
 					}
 				}
+				sqlConnection.Close();
 				this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
 				{
 					// Save CSV is enabled only when the lot was already complete at login.
@@ -609,7 +614,11 @@ namespace STUnitBoxLabelMaker
 			// the check below sees the new count.
 			if (this.CheckProcessLabel())
 			{
-				this.AddRowToLabelTable(this.AmoSN, this.EolData.ManufactureID, "EI-T7300", this.EolData.EOLColorNo, this.SKU, this.State_inOption, this.Type_inOption);
+				// The load-time preload task adds rows to the same table under this lock.
+				lock (this.UnitLabelTable)
+				{
+					this.AddRowToLabelTable(this.AmoSN, this.EolData.ManufactureID, "EI-T7300", this.EolData.EOLColorNo, this.SKU, this.State_inOption, this.Type_inOption);
+				}
 			}
 			// This equality test fires only when the count lands exactly on PackingQuantity. Once
 			// deactivated, further scans are ignored.
@@ -686,6 +695,9 @@ namespace STUnitBoxLabelMaker
 			}
 			try
 			{
+				// SaveCsvProc runs on a worker thread, and the load-time preload task may still be
+				// filling the table.
+				lock (dataTable)
 				using (StreamWriter streamWriter = new StreamWriter(fileName, false))
 				{
 					for (int i = 0; i < dataTable.Columns.Count; i++)
