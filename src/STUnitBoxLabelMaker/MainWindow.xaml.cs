@@ -302,6 +302,10 @@ namespace STUnitBoxLabelMaker
 						this.Type_inOption = xmlNode["Type"].InnerText;
 					}
 				}
+				else
+				{
+					result = false;
+				}
 			}
 			else
 			{
