@@ -360,8 +360,8 @@ namespace STUnitBoxLabelMaker
 		}
 		/// <summary>
 		/// Called from the login form before the window loads. It sets ID, LOT and LineNo, which
-		/// every later query uses. It returns false only on a connection failure, a missing job
-		/// order or a count error.
+		/// every later query uses. It returns false only on a connection failure, a missing or
+		/// unreadable job order or a count error.
 		/// </summary>
 		public bool GetJobOrderFromDB(string id, string lot, string lineNo)
 		{
@@ -404,7 +404,7 @@ namespace STUnitBoxLabelMaker
 							this.txtSKU.Text = this.SKU;
 							this.txtQuantity.Text = sqlDataReader["JobOrder_Quantity"].ToString().Trim();
 							// uint.Parse throws on an empty or negative quantity. The catch below
-							// then shows the DB error and still goes on to count rows.
+							// then shows the DB error and the login fails.
 							this.PackingQuantity = uint.Parse(this.txtQuantity.Text);
 							this.txtColorNo.Text = sqlDataReader["JobOrder_ColorNo"].ToString().Trim();
 							this.txtType.Text = sqlDataReader["JobOrder_Type"].ToString().Trim();
@@ -442,6 +442,8 @@ namespace STUnitBoxLabelMaker
 				{
 					BKMessageBox.ShowDialog("Failed to get data from DB. \r\nPlease check DB table or fields.");
 					Logger.Instance.Error("DB execute error : " + sqlCommand.CommandText);
+					sqlConnection.Close();
+					return false;
 				}
 				SqlCommand sqlCommand2 = new SqlCommand();
 				sqlCommand2.Connection = sqlConnection;
@@ -472,6 +474,7 @@ namespace STUnitBoxLabelMaker
 				{
 					BKMessageBox.ShowDialog("Failed to get data from DB. \r\nPlease check DB table or fields.");
 					Logger.Instance.Error("DB execute error : " + sqlCommand2.CommandText);
+					sqlConnection.Close();
 					return false;
 				}
 				sqlConnection.Close();
