@@ -63,7 +63,7 @@ namespace STUnitBoxLabelMaker
 				this.Option.IsEnabled = true;
 			}
 			// Also blocks a lot that reached its count in an earlier session.
-			if (this.PackingQuantity == this.CurrentCount)
+			if (this.CurrentCount >= this.PackingQuantity)
 			{
 				BKMessageBox.ShowDialog("The packing count has been reached.\r\nPlease Log in with a new LOT!");
 				this.txtNotify.Text = "The packing count has been reached.\r\nPlease Log in with a new LOT!";
@@ -161,7 +161,7 @@ namespace STUnitBoxLabelMaker
 				this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
 				{
 					// Save CSV is enabled only when the lot was already complete at login.
-					if (this.PackingQuantity == this.CurrentCount)
+					if (this.CurrentCount >= this.PackingQuantity)
 					{
 						this.SaveCsv.IsEnabled = true;
 					}
@@ -504,7 +504,7 @@ namespace STUnitBoxLabelMaker
 					this.ProcessLabelInput(this.txtLabelScan.Text);
 					return;
 				}
-				if (this.PackingQuantity == this.CurrentCount)
+				if (this.CurrentCount >= this.PackingQuantity)
 				{
 					this.txtNotify.Text = "The packing count has been reached.\r\nPlease Log in with a new LOT!";
 				}
@@ -627,9 +627,9 @@ namespace STUnitBoxLabelMaker
 					this.AddRowToLabelTable(this.AmoSN, this.EolData.ManufactureID, "EI-T7300", this.EolData.EOLColorNo, this.SKU, this.State_inOption, this.Type_inOption);
 				}
 			}
-			// This equality test fires only when the count lands exactly on PackingQuantity. Once
-			// deactivated, further scans are ignored.
-			if (this.PackingQuantity == this.CurrentCount)
+			// This fires once the count reaches or passes PackingQuantity, e.g. when another
+			// station packs the same lot. Once deactivated, further scans are ignored.
+			if (this.CurrentCount >= this.PackingQuantity)
 			{
 				// The CSV is written on a worker thread. SaveCsvProc reads the file name through
 				// the Dispatcher.
@@ -822,7 +822,9 @@ namespace STUnitBoxLabelMaker
 				this.txtNotify.Text = "";
 				if (this.InsertUnitLabelToDB())
 				{
-					this.CurrentCount = (uint)this.GetLabelCount();
+					// The insert succeeded, so a count that failed (0 or -1) is taken as one more unit.
+					int labelCount = this.GetLabelCount();
+					this.CurrentCount = labelCount > 0 ? (uint)labelCount : this.CurrentCount + 1;
 					this.txtCount.Text = this.CurrentCount.ToString();
 					this.txtNotify.Text = "Save to DB complete. \r\nPlease scan the next label.";
 					Logger.Instance.Info("Printed and Saved Unit box Label Count = " + this.txtCount.Text);
@@ -901,7 +903,7 @@ namespace STUnitBoxLabelMaker
 		}
 		/// <summary>
 		/// Returns the number of Packing2 rows for this LOT. It returns -1 on a query error and 0
-		/// when the connection fails, and the caller casts the result to uint.
+		/// when the connection fails.
 		/// </summary>
 		private int GetLabelCount()
 		{
