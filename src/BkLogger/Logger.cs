@@ -47,8 +47,6 @@ namespace BkLogger
             // use.
             LogFile = sLogFolder + @"\" + DateTime.Now.ToString("yyyyMMdd-HH") + ".log";
 
-            FileInfo CreateFile = new FileInfo(LogFile);
-            
             DirectoryInfo dirinfo = new DirectoryInfo(sLogFolder);
             if (!dirinfo.Exists)
             {
@@ -58,8 +56,6 @@ namespace BkLogger
                 // exists keeps its attributes.
                 if ((dirinfo.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
                     dirinfo.Attributes |= FileAttributes.Hidden;
-
-                dirinfo = new DirectoryInfo(sLogFolder);
             }
 
             return true;
@@ -76,7 +72,7 @@ namespace BkLogger
 
         public void Debug(string log)
         {
-            if ((LogLevel & 0x01) == 0x01)
+            if ((LogLevel & (int)LOG_LEVEL.DEBUG) != 0)
             {
                 Log("[Debug] " + log);
             }
@@ -84,7 +80,7 @@ namespace BkLogger
 
         public void Info(string log)
         {
-            if ((LogLevel & 0x02) == 0x02)            
+            if ((LogLevel & (int)LOG_LEVEL.INFO) != 0)
             {
                 Log("[Info] " + log);
             }
@@ -92,7 +88,7 @@ namespace BkLogger
 
         public void Warn(string log)
         {
-            if ((LogLevel & 0x04) == 0x04)
+            if ((LogLevel & (int)LOG_LEVEL.WARN) != 0)
             {
                 Log("[Warn] " + log);
             }
@@ -100,7 +96,7 @@ namespace BkLogger
 
         public void Error(string log)
         {
-            if ((LogLevel & 0x08) == 0x08)
+            if ((LogLevel & (int)LOG_LEVEL.ERROR) != 0)
             {
                 Log("[Error] " + log);
             }
