@@ -80,16 +80,14 @@ namespace STUnitBoxLabelMaker
 		/// </summary>
 		private void FillDataTablefromDBDataProc()
 		{
-			string text = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", new object[]
-			{
+			string connectionString = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}",
 				this.dbConf.IP,
 				this.dbConf.UserID,
 				this.dbConf.Pwd,
-				"DB_S-Tracker"
-			});
+				"DB_S-Tracker");
 			SqlConnection sqlConnection = new SqlConnection
 			{
-				ConnectionString = text
+				ConnectionString = connectionString
 			};
 			try
 			{
@@ -213,14 +211,12 @@ namespace STUnitBoxLabelMaker
 			dataRow["type"] = type;
 			dataRow["ED25519 PublicKey (BASE64)"] = this.ED_PublicKey64;
 			Logger.Instance.Debug(" csv add row -----");
-			Logger.Instance.Debug(string.Format("(Serial Number) : {0}, (MNID) : {1}, (modelName):{2}, (onboardingId) : {3}, (sku) : {4}", new object[]
-			{
+			Logger.Instance.Debug(string.Format("(Serial Number) : {0}, (MNID) : {1}, (modelName):{2}, (onboardingId) : {3}, (sku) : {4}",
 				amoSN,
 				mnId,
 				modelName,
 				colorNo,
-				sku
-			}));
+				sku));
 			Logger.Instance.Debug(string.Format("(state):{0}, (type):{1}, (PublicKey) : {2}", state, type, this.ED_PublicKey64));
 			this.UnitLabelTable.Rows.Add(dataRow);
 		}
@@ -368,15 +364,13 @@ namespace STUnitBoxLabelMaker
 			this.ID = id;
 			this.LOT = lot;
 			this.LineNo = lineNo;
-			string text = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", new object[]
-			{
+			string connectionString = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}",
 				this.dbConf.IP,
 				this.dbConf.UserID,
 				this.dbConf.Pwd,
-				"DB_S-Tracker"
-			});
+				"DB_S-Tracker");
 			SqlConnection sqlConnection = new SqlConnection();
-			sqlConnection.ConnectionString = text;
+			sqlConnection.ConnectionString = connectionString;
 			try
 			{
 				sqlConnection.Open();
@@ -414,21 +408,17 @@ namespace STUnitBoxLabelMaker
 							this.txtLineNo.Text = this.LineNo;
 							this.txtColor.Text = this.ColorNumberToName(sqlDataReader["JobOrder_ColorNo"].ToString().Trim());
 							Logger.Instance.Info(" 로그인 정보 -----");
-							Logger.Instance.Info(string.Format("[SKU] : {0}\t[Quantity] : {1}\t[ColorNo] : {2}\t[Color] : {3}\t[Type] : {4}", new object[]
-							{
+							Logger.Instance.Info(string.Format("[SKU] : {0}\t[Quantity] : {1}\t[ColorNo] : {2}\t[Color] : {3}\t[Type] : {4}",
 								sqlDataReader["JobOrder_SKU"].ToString().Trim(),
 								sqlDataReader["JobOrder_Quantity"].ToString().Trim(),
 								sqlDataReader["JobOrder_ColorNo"].ToString().Trim(),
 								this.txtColor.Text,
-								sqlDataReader["JobOrder_Type"].ToString().Trim()
-							}));
-							Logger.Instance.Info(string.Format("[ID] : {0}\t\t[LOT] : {1}\t[Line No.] : {2}\t[csv file] : {3}", new object[]
-							{
+								sqlDataReader["JobOrder_Type"].ToString().Trim()));
+							Logger.Instance.Info(string.Format("[ID] : {0}\t\t[LOT] : {1}\t[Line No.] : {2}\t[csv file] : {3}",
 								this.ID,
 								this.LOT,
 								this.LineNo,
-								sqlDataReader["JobOrder_CSV_File"].ToString().Trim()
-							}));
+								sqlDataReader["JobOrder_CSV_File"].ToString().Trim()));
 						}
 						else
 						{
@@ -756,15 +746,13 @@ namespace STUnitBoxLabelMaker
 		private int CheckExistQuavilorSN(string strQuavilorSN)
 		{
 			int result = 0;
-			string text = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", new object[]
-			{
+			string connectionString = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}",
 				this.dbConf.IP,
 				this.dbConf.UserID,
 				this.dbConf.Pwd,
-				"DB_S-Tracker"
-			});
+				"DB_S-Tracker");
 			SqlConnection sqlConnection = new SqlConnection();
-			sqlConnection.ConnectionString = text;
+			sqlConnection.ConnectionString = connectionString;
 			SqlCommand sqlCommand = new SqlCommand();
 			sqlCommand.Connection = sqlConnection;
 			sqlCommand.CommandText = "select * from Packing2 where Packing2_QUAVILOR_SN = @param1";
@@ -845,14 +833,12 @@ namespace STUnitBoxLabelMaker
 		private bool InsertUnitLabelToDB()
 		{
 			bool result = false;
-			string text = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", new object[]
-			{
+			string connectionString = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}",
 				this.dbConf.IP,
 				this.dbConf.UserID,
 				this.dbConf.Pwd,
-				"DB_S-Tracker"
-			});
-			SqlConnection sqlConnection = new SqlConnection(text);
+				"DB_S-Tracker");
+			SqlConnection sqlConnection = new SqlConnection(connectionString);
 			SqlCommand sqlCommand = new SqlCommand();
 			sqlCommand.Connection = sqlConnection;
 			sqlCommand.CommandText = "insert into Packing2(Packing2_Maker,Packing2_Operator,Packing2_Production_Date,Packing2_Line_No,Packing2_Lot_No,Packing2_Quantity, Packing2_Type,Packing2_SKU,Packing2_Serial_No, Packing2_MNID,Packing2_Color_No,Packing2_Qrcode,Packing2_Model,Packing2_QUAVILOR_SN,Packing2_CSV_File, Packing2_Scan, Packing2_Result, Packing2_Product_Label) values (@param1,@param2,@param3, @param4, @param5, @param6, @param7, @param8, @param9,@param10,@param11, @param12,@param13, @param14,@param15,@param16,@param17,@param18)";
@@ -908,15 +894,13 @@ namespace STUnitBoxLabelMaker
 		private int GetLabelCount()
 		{
 			int result = 0;
-			string text = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", new object[]
-			{
+			string connectionString = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}",
 				this.dbConf.IP,
 				this.dbConf.UserID,
 				this.dbConf.Pwd,
-				"DB_S-Tracker"
-			});
+				"DB_S-Tracker");
 			SqlConnection sqlConnection = new SqlConnection();
-			sqlConnection.ConnectionString = text;
+			sqlConnection.ConnectionString = connectionString;
 			SqlCommand sqlCommand = new SqlCommand();
 			sqlCommand.Connection = sqlConnection;
 			sqlCommand.CommandText = string.Format("SELECT COUNT(CASE WHEN Packing2_Lot_No = @param1 THEN 1 END) FROM {0}", "Packing2");
@@ -1060,15 +1044,13 @@ namespace STUnitBoxLabelMaker
 		/// </summary>
 		private bool CheckExistInPacking2(string strSN, ref string errorMsg)
 		{
-			string text = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", new object[]
-			{
+			string connectionString = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}",
 				this.dbConf.IP,
 				this.dbConf.UserID,
 				this.dbConf.Pwd,
-				"DB_S-Tracker"
-			});
+				"DB_S-Tracker");
 			SqlConnection sqlConnection = new SqlConnection();
-			sqlConnection.ConnectionString = text;
+			sqlConnection.ConnectionString = connectionString;
 			SqlCommand sqlCommand = new SqlCommand();
 			sqlCommand.Connection = sqlConnection;
 			sqlCommand.CommandText = "select * from Packing2 where Packing2_Serial_No = @param1";
@@ -1120,15 +1102,13 @@ namespace STUnitBoxLabelMaker
 		private bool CheckResult(string strSN, ref EOL_Data EolData, ref string publicKey, ref string errorMsg)
 		{
 			bool result = false;
-			string text = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}", new object[]
-			{
+			string connectionString = string.Format("server = {0},1433; uid = {1}; pwd = {2}; database = {3}",
 				this.dbConf.IP,
 				this.dbConf.UserID,
 				this.dbConf.Pwd,
-				"DB_S-Tracker"
-			});
+				"DB_S-Tracker");
 			SqlConnection sqlConnection = new SqlConnection();
-			sqlConnection.ConnectionString = text;
+			sqlConnection.ConnectionString = connectionString;
 			try
 			{
 				sqlConnection.Open();
@@ -1225,13 +1205,11 @@ namespace STUnitBoxLabelMaker
 				}
 				sqlConnection.Close();
 			}
-			Logger.Instance.Info(string.Format("EOL_NVC_Manufacture_ID: {0}, EOL_NVC_Model_Name : {1}, EOL_NVC_Setup_ID: {2}\r\nBLE_ED25519_PublicKey_64 :{3}", new object[]
-			{
+			Logger.Instance.Info(string.Format("EOL_NVC_Manufacture_ID: {0}, EOL_NVC_Model_Name : {1}, EOL_NVC_Setup_ID: {2}\r\nBLE_ED25519_PublicKey_64 :{3}",
 				EolData.ManufactureID,
 				EolData.ModelName,
 				EolData.EOLColorNo,
-				publicKey
-			}));
+				publicKey));
 			return result;
 		}
 		/// <summary>
