@@ -509,11 +509,8 @@ namespace STUnitBoxLabelMaker
 		private void ProcessLabelInput(string inputString)
 		{
 			Logger.Instance.Info("공정라벨을 스캔했습니다 : " + inputString);
-			string[] array = inputString.Split(new char[]
-			{
-				';'
-			});
-			if (array.Count<string>() != 6)
+			string[] fields = inputString.Split(';');
+			if (fields.Length != 6)
 			{
 				Logger.Instance.Warn("There are missing field in the process label!");
 				this.txtNotify.Text = "There are missing field in the process label!";
@@ -521,16 +518,16 @@ namespace STUnitBoxLabelMaker
 				return;
 			}
 			// Any lowercase character rejects the whole label, not only the fields that are used.
-			if (inputString.Any(new Func<char, bool>(char.IsLower)))
+			if (inputString.Any(char.IsLower))
 			{
 				Logger.Instance.Warn("Only uppercase letters are valid!");
 				this.txtNotify.Text = "Only uppercase letters are valid!";
 				this.txtLabelScan.Text = "";
 				return;
 			}
-			string text = array[0];
-			string text3 = array[2];
-			this.QuavilorSN = array[4];
+			string amoSN = fields[0];
+			string colorNo = fields[2];
+			this.QuavilorSN = fields[4];
 			// Unlike the other rejections, this branch leaves the scanned text in the box.
 			if (this.QuavilorSN.Length != 14)
 			{
@@ -540,72 +537,71 @@ namespace STUnitBoxLabelMaker
 			}
 			// Only a result of 1 (duplicate found) stops the scan. A DB error returns -1 and the
 			// scan goes on.
-			if (this.CheckExistQuavilorSN(array[4]) == 1)
+			if (this.CheckExistQuavilorSN(fields[4]) == 1)
 			{
 				this.txtNotify.Text = "This Quavilor S/N is already exist!";
 				this.txtLabelScan.Text = "";
 				return;
 			}
-			string text4 = "";
-			string text5 = "";
+			string errorMsg = "";
+			string publicKey = "";
 			// The test results must be checked before the colour comparison below, because
 			// CheckResult is what fills EolData.EOLColorNo.
-			bool flag = this.CheckResult(text, ref this.EolData, ref text5, ref text4);
-			if (!flag)
+			if (!this.CheckResult(amoSN, ref this.EolData, ref publicKey, ref errorMsg))
 			{
-				if (text4 == "")
+				if (errorMsg == "")
 				{
-					text4 = "Failed to get data from DB.";
+					errorMsg = "Failed to get data from DB.";
 				}
-				Logger.Instance.Error(text4);
-				this.txtNotify.Text = text4;
+				Logger.Instance.Error(errorMsg);
+				this.txtNotify.Text = errorMsg;
 				this.txtLabelScan.Text = "";
 				return;
 			}
-			this.ED_PublicKey64 = text5;
+			this.ED_PublicKey64 = publicKey;
 			// The scanned colour must match both the job order's colour number and the EOL
 			// record's colour number.
-			if (text3 != this.txtColorNo.Text)
+			if (colorNo != this.txtColorNo.Text)
 			{
 				Logger.Instance.Warn("Color No. do not match!");
 				BKMessageBox.ShowDialog("Color No. do not match!");
 				this.txtLabelScan.Text = "";
 				return;
 			}
-			if (text3 != this.EolData.EOLColorNo)
+			if (colorNo != this.EolData.EOLColorNo)
 			{
 				Logger.Instance.Warn("Color No. and 'EOL color No.' do not match!");
 				BKMessageBox.ShowDialog("Color No. and 'EOL color No.' do not match!");
 				this.txtLabelScan.Text = "";
 				return;
 			}
-			this.AmoSN = text;
+			this.AmoSN = amoSN;
 			Logger.Instance.Info("[Amo SN] : " + this.AmoSN);
-			string text6 = "";
+			string packingErrorMsg = "";
 			// The serial-number duplicate check runs after the test checks and before anything is
 			// printed. Returning false covers both "already printed" and DB failures, with
 			// errorMsg telling them apart.
-			if (!this.CheckExistInPacking2(text, ref text6))
+			if (!this.CheckExistInPacking2(amoSN, ref packingErrorMsg))
 			{
-				this.txtNotify.Text = text6;
+				this.txtNotify.Text = packingErrorMsg;
 				this.txtLabelScan.Text = "";
 				return;
 			}
 			// QRCode must be built before MakeUnitBoxPrn, which inserts it into the label, and
 			// before InsertUnitLabelToDB, which stores it.
 			this.MakeQrCode(this.EolData.ManufactureID, this.EolData.EOLColorNo, this.AmoSN, this.EolData.ModelName);
-			string text7 = "";
-			string text8 = "";
-			if (!this.ReadNationCode(ref text7, ref text8))
+			string nationCode = "";
+			string nCodeType = "";
+			if (!this.ReadNationCode(ref nationCode, ref nCodeType))
 			{
 				this.txtNotify.Text = "Failed to get Nation Code!";
 				return;
 			}
-			string text9 = Environment.CurrentDirectory + "\\toPrint.prn";
-			this.MakeUnitBoxPrn(text9, this.AmoSN, this.EolData.ModelName, this.QuavilorSN, text7, text8);
+			string prnFile = Environment.CurrentDirectory + "\\toPrint.prn";
+			this.MakeUnitBoxPrn(prnFile, this.AmoSN, this.EolData.ModelName, this.QuavilorSN, nationCode, nCodeType);
 			// Printing goes through LPT1, which Window_Loaded maps to this machine's ZD share with
 			// "net use".
-			this.RunCmd("copy \"" + text9 + "\" LPT1");
+			this.RunCmd("copy \"" + prnFile + "\" LPT1");
 			// A row joins the CSV table only once the operator confirms the print and the DB
 			// insert succeeds. CurrentCount is refreshed from the DB inside CheckProcessLabel, so
 			// the check below sees the new count.
