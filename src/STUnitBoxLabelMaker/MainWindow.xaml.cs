@@ -143,16 +143,16 @@ namespace STUnitBoxLabelMaker
 					}));
 					Logger.Instance.Error("[GetDBDataProc] DB execute error : " + sqlCommand.CommandText);
 				}
-				string text2 = "";
+				string publicKey = "";
 				// Public keys are fetched per row after the reader is closed, because the one
 				// connection cannot run a second reader while the first is open.
 				lock (this.UnitLabelTable)
 				for (int i = 0; i < this.UnitLabelTable.Rows.Count; i++)
 				{
 					string strSN = this.UnitLabelTable.Rows[i]["Serial Number"].ToString();
-					if (this.GetPublicKeyFromBLETable(sqlConnection, strSN, ref text2))
+					if (this.GetPublicKeyFromBLETable(sqlConnection, strSN, ref publicKey))
 					{
-						this.UnitLabelTable.Rows[i]["ED25519 PublicKey (BASE64)"] = text2;
+						this.UnitLabelTable.Rows[i]["ED25519 PublicKey (BASE64)"] = publicKey;
 					}
 				}
 				sqlConnection.Close();
@@ -702,18 +702,17 @@ namespace STUnitBoxLabelMaker
 						}
 					}
 					streamWriter.Write(streamWriter.NewLine);
-					foreach (object obj in dataTable.Rows)
+					foreach (DataRow dataRow in dataTable.Rows)
 					{
-						DataRow dataRow = (DataRow)obj;
 						for (int j = 0; j < dataTable.Columns.Count; j++)
 						{
 							if (!Convert.IsDBNull(dataRow[j]))
 							{
-								string text = dataRow[j].ToString();
-								if (text.Contains(','))
+								string value = dataRow[j].ToString();
+								if (value.Contains(','))
 								{
-									text = string.Format("\"{0}\"", text);
-									streamWriter.Write(text);
+									value = string.Format("\"{0}\"", value);
+									streamWriter.Write(value);
 								}
 								else
 								{
@@ -798,8 +797,7 @@ namespace STUnitBoxLabelMaker
 		private bool CheckProcessLabel()
 		{
 			bool result = false;
-			bool? flag = new CheckPrintedForm(this, this.QuavilorSN).ShowDialog();
-			if (flag.GetValueOrDefault() && flag != null)
+			if (new CheckPrintedForm(this, this.QuavilorSN).ShowDialog() == true)
 			{
 				this.txtLabelScan.Text = "";
 				this.txtLabelScan.Focus();
@@ -996,39 +994,38 @@ namespace STUnitBoxLabelMaker
 			string path = Environment.CurrentDirectory + "\\Config\\unit.qr";
 			using (StreamReader streamReader = new StreamReader(path))
 			{
-				string text = streamReader.ReadToEnd();
-				text = text.Replace("[MANUFACTUREID]", manufacture);
-				text = text.Replace("[COLOR_NO]", colorNo);
-				text = text.Replace("[AMO_SN]", amoSN);
-				text = text.Replace("[MODEL_NAME]", modelName);
-				this.QRCode = text;
-				Logger.Instance.Info("[Unit QrCode] : " + text);
+				string qrCode = streamReader.ReadToEnd();
+				qrCode = qrCode.Replace("[MANUFACTUREID]", manufacture);
+				qrCode = qrCode.Replace("[COLOR_NO]", colorNo);
+				qrCode = qrCode.Replace("[AMO_SN]", amoSN);
+				qrCode = qrCode.Replace("[MODEL_NAME]", modelName);
+				this.QRCode = qrCode;
+				Logger.Instance.Info("[Unit QrCode] : " + qrCode);
 			}
 		}
-		private void MakeUnitBoxPrn(string toPrnFile, string AmoSN, string modelName, string QuavilorSN, string nationCode, string nCodeType)
+		private void MakeUnitBoxPrn(string toPrnFile, string amoSN, string modelName, string quavilorSN, string nationCode, string nCodeType)
 		{
 			string path = Environment.CurrentDirectory + "\\Config\\UnitLabel.prn";
 			using (StreamReader streamReader = new StreamReader(path))
 			{
-				string text = streamReader.ReadToEnd();
-				text = text.Replace("[QR_CODE]", this.QRCode);
+				string prn = streamReader.ReadToEnd();
+				prn = prn.Replace("[QR_CODE]", this.QRCode);
 				// Prints the last four characters of the serial. Fewer than four characters
 				// throws.
-				text = text.Replace("[QR_TEXT]", AmoSN.Substring(AmoSN.Length - 4));
-				text = text.Replace("[MODEL_NAME]", modelName);
-				text = text.Replace("[SKU]", this.SKU);
+				prn = prn.Replace("[QR_TEXT]", amoSN.Substring(amoSN.Length - 4));
+				prn = prn.Replace("[MODEL_NAME]", modelName);
+				prn = prn.Replace("[SKU]", this.SKU);
 				// The printed date uses the current culture's calendar, while the DB production
 				// date is formatted with en-US.
-				text = text.Replace("[DATE]", DateTime.Now.ToString("yyyy.MM.dd"));
-				text = text.Replace("[CUSTOMER_SN]", QuavilorSN);
-				text = text.Replace("[NATION_CODE]", nationCode);
-				text = text.Replace("[N_CODE_TYPE]", nCodeType);
+				prn = prn.Replace("[DATE]", DateTime.Now.ToString("yyyy.MM.dd"));
+				prn = prn.Replace("[CUSTOMER_SN]", quavilorSN);
+				prn = prn.Replace("[NATION_CODE]", nationCode);
+				prn = prn.Replace("[N_CODE_TYPE]", nCodeType);
 				using (StreamWriter streamWriter = new StreamWriter(toPrnFile, false))
 				{
-					streamWriter.Write(text);
-					streamWriter.Close();
+					streamWriter.Write(prn);
 				}
-				Logger.Instance.Info(string.Format("[QR_TEXT] : {0}", AmoSN.Substring(AmoSN.Length - 4)));
+				Logger.Instance.Info(string.Format("[QR_TEXT] : {0}", amoSN.Substring(amoSN.Length - 4)));
 				Logger.Instance.Info(string.Format("[MODEL_NAME] : {0}", modelName));
 				Logger.Instance.Info(string.Format("[NATION_CODE] : {0}", nationCode));
 				Logger.Instance.Info(string.Format("[N_CODE_TYPE] : {0}", nCodeType));
@@ -1346,11 +1343,11 @@ namespace STUnitBoxLabelMaker
 			process.Start();
 			process.StandardInput.WriteLine(cmd);
 			process.StandardInput.Close();
-			string text = process.StandardOutput.ReadToEnd();
+			string output = process.StandardOutput.ReadToEnd();
 			process.WaitForExit();
 			process.Close();
 			Logger.Instance.Info(cmd);
-			Logger.Instance.Info(text);
+			Logger.Instance.Info(output);
 		}
 		public void PrintPrn(string targetFile)
 		{
