@@ -322,11 +322,7 @@ namespace STUnitBoxLabelMaker
 			{
 				if (dataTable.Rows[i]["Id"].ToString() == this.ID)
 				{
-					if (!(dataTable.Rows[i]["Level"].ToString() == "su"))
-					{
-						break;
-					}
-					result = true;
+					result = dataTable.Rows[i]["Level"].ToString() == "su";
 					break;
 				}
 			}
@@ -934,7 +930,7 @@ namespace STUnitBoxLabelMaker
 			}
 			return result;
 		}
-		private bool ReadNationCode(ref string NCODE, ref string nCodeType)
+		private bool ReadNationCode(ref string nationCode, ref string nCodeType)
 		{
 			string path = Environment.CurrentDirectory + "\\Config\\nation_code.xml";
 			if (File.Exists(path))
@@ -950,8 +946,8 @@ namespace STUnitBoxLabelMaker
 						Logger.Instance.Error("CODE 읽기 실패!");
 						return false;
 					}
-					NCODE = xmlNode["CODE"].InnerText;
-					if (NCODE == "")
+					nationCode = xmlNode["CODE"].InnerText;
+					if (nationCode == "")
 					{
 						Logger.Instance.Error("CODE 값이 없습니다!");
 						return false;
@@ -963,20 +959,14 @@ namespace STUnitBoxLabelMaker
 					}
 					// The UPC type maps to "BUN" and EAN maps to "BEN". Any other TYPE leaves
 					// nCodeType empty and still returns true.
-					string text = xmlNode["TYPE"].InnerText;
-					if (text != null)
+					switch (xmlNode["TYPE"].InnerText)
 					{
-						if (!(text == "EAN"))
-						{
-							if (text == "UPC")
-							{
-								nCodeType = "BUN";
-							}
-						}
-						else
-						{
+						case "EAN":
 							nCodeType = "BEN";
-						}
+							break;
+						case "UPC":
+							nCodeType = "BUN";
+							break;
 					}
 				}
 				else
