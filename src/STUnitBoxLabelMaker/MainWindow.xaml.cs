@@ -1203,7 +1203,7 @@ namespace STUnitBoxLabelMaker
 		/// </summary>
 		public string DecimalToBase33(uint number)
 		{
-			char[] array = new char[]
+			char[] digits = new char[]
 			{
 				'0',
 				'0',
@@ -1211,7 +1211,7 @@ namespace STUnitBoxLabelMaker
 				'0',
 				'0'
 			};
-			char[] array2 = new char[]
+			char[] alphabet = new char[]
 			{
 				'0',
 				'1',
@@ -1247,28 +1247,26 @@ namespace STUnitBoxLabelMaker
 				'Y',
 				'Z'
 			};
-			int num = 0;
-			uint num2 = number;
-			uint num3;
+			int index = 0;
+			uint rest = number;
 			// Runs at least once, so zero still writes one '0' digit into the buffer, which is
 			// already all '0'.
 			for (;;)
 			{
-				num3 = num2 % 33u;
-				array[num] = array2[num3];
-				num2 /= 33u;
-				if (num2 == 0u)
+				digits[index] = alphabet[rest % 33u];
+				rest /= 33u;
+				if (rest == 0u)
 				{
 					break;
 				}
-				num++;
+				index++;
 			}
-			string text = "";
+			string result = "";
 			for (int i = 4; i >= 0; i--)
 			{
-				text += array[i];
+				result += digits[i];
 			}
-			return text;
+			return result;
 		}
 		/// <summary>
 		/// Right-aligns the input into five slots, so "XA" reads the same as "000XA" and decodes to
@@ -1277,9 +1275,9 @@ namespace STUnitBoxLabelMaker
 		/// </summary>
 		public uint Base33ToDecimal(string strBase33)
 		{
-			string text = "0123456789ABCDEFGHJKLMNPQRSTVWXYZ";
-			uint num = 0u;
-			char[] array = new char[]
+			string alphabet = "0123456789ABCDEFGHJKLMNPQRSTVWXYZ";
+			uint result = 0u;
+			char[] digits = new char[]
 			{
 				'0',
 				'0',
@@ -1288,32 +1286,32 @@ namespace STUnitBoxLabelMaker
 				'0'
 			};
 			// Upper-casing here means lower-case input decodes the same as upper case.
-			char[] array2 = strBase33.ToUpper().ToCharArray();
-			int num2 = 0;
-			int num3 = array2.Length - 1;
-			while (num3 >= 0)
+			char[] input = strBase33.ToUpper().ToCharArray();
+			int shift = 0;
+			int pos = input.Length - 1;
+			while (pos >= 0)
 			{
-				array[4 - num2] = array2[num3];
-				num3--;
-				num2++;
+				digits[4 - shift] = input[pos];
+				pos--;
+				shift++;
 			}
-			int num4 = 4;
-			for (int i = 0; i < array.Length; i++)
+			int power = 4;
+			for (int i = 0; i < digits.Length; i++)
 			{
-				uint num5 = (uint)text.IndexOf(array[i]);
+				uint value = (uint)alphabet.IndexOf(digits[i]);
 				// A zero digit stays zero at any place value, so the multiply loop is skipped for
 				// it.
-				if (num5 != 0u)
+				if (value != 0u)
 				{
-					for (int j = 0; j < num4; j++)
+					for (int j = 0; j < power; j++)
 					{
-						num5 *= 33u;
+						value *= 33u;
 					}
 				}
-				num += num5;
-				num4--;
+				result += value;
+				power--;
 			}
-			return num;
+			return result;
 		}
 		/// <summary>
 		/// Runs the command through cmd.exe's standard input and waits for it to exit. The
