@@ -98,13 +98,13 @@ namespace STUnitBoxLabelMaker
             switch (icon)
             {
                 case MessageBoxImage.Question:
-                    imgPath = string.Format("/Resources/question_px256.png");
+                    imgPath = "/Resources/question_px256.png";
                     break;
                 case MessageBoxImage.Information:
-                    imgPath = string.Format("/Resources/info_px256.png");
+                    imgPath = "/Resources/info_px256.png";
                     break;
                 case MessageBoxImage.Error:
-                    imgPath = string.Format("/Resources/warning_px128.png");
+                    imgPath = "/Resources/warning_px128.png";
                     break;
             }
 

@@ -87,8 +87,7 @@ namespace STUnitBoxLabelMaker
                 DataSet ds = new DataSet();
                 ds.ReadXml(STask_Info_File);
 
-                DataTable dt = new DataTable();
-                dt = ds.Tables[0];
+                DataTable dt = ds.Tables[0];
 
                 // Single quotes are doubled so that an ID containing one still forms a valid
                 // filter expression.
