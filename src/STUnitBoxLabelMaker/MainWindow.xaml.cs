@@ -57,7 +57,7 @@ namespace STUnitBoxLabelMaker
 				return;
 			}
 			this.CreateDataTable();
-			new Task(new Action(this.FillDataTablefromDBDataProc)).Start();
+			new Task(this.FillDataTablefromDBDataProc).Start();
 			if (this.GetUserLevel())
 			{
 				this.Option.IsEnabled = true;
@@ -615,7 +615,7 @@ namespace STUnitBoxLabelMaker
 			{
 				// The CSV is written on a worker thread. SaveCsvProc reads the file name through
 				// the Dispatcher.
-				new Task(new Action(this.SaveCsvProc)).Start();
+				new Task(this.SaveCsvProc).Start();
 				this.SetActivate(false);
 				BKMessageBox.ShowDialog("The packing count has been reached.\r\nPlease Log in with a new LOT");
 			}
