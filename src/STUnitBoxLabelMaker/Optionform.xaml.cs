@@ -128,7 +128,7 @@ namespace STUnitBoxLabelMaker
         {
             XDocument xDoc = new XDocument();
 
-            // "F : Vietnam       "3" : Kroea
+            // "F" : Vietnam, "3" : Korea
             string FactoryLocation_txt = "";
             switch (FactoryLocation.SelectedIndex)
             {
