@@ -61,8 +61,7 @@ namespace STUnitBoxLabelMaker
         {
             // Sends the same toPrint.prn file from the working folder to the printer again, so the
             // reprint matches the label being checked.
-            string sPrnFile = Environment.CurrentDirectory + @"\toPrint.prn";
-            mainWindow.PrintPrn(sPrnFile);
+            mainWindow.PrintPrn(mainWindow.ToPrintFile);
             txtNotify.Text = "Please scan printed label.";
             txtReScanned.Text = "";
             txtReScanned.Focus();

@@ -38,6 +38,7 @@ namespace STUnitBoxLabelMaker
 		public readonly string IDInfoFile = Environment.CurrentDirectory + "\\Config\\STracker_Id.xml";
 		public readonly string ConfigFile = Environment.CurrentDirectory + "\\Config\\Config.xml";
 		public readonly string UnitboxSNFile = Environment.CurrentDirectory + "\\Config\\usn.dat";
+		public readonly string ToPrintFile = Environment.CurrentDirectory + "\\toPrint.prn";
 		public DBConf dbConf = new DBConf();
 		private EOL_Data EolData = new EOL_Data();
 
@@ -593,11 +594,10 @@ namespace STUnitBoxLabelMaker
 				this.txtNotify.Text = "Failed to get Nation Code!";
 				return;
 			}
-			string prnFile = Environment.CurrentDirectory + "\\toPrint.prn";
-			this.MakeUnitBoxPrn(prnFile, this.AmoSN, this.EolData.ModelName, this.QuavilorSN, nationCode, nCodeType);
+			this.MakeUnitBoxPrn(this.ToPrintFile, this.AmoSN, this.EolData.ModelName, this.QuavilorSN, nationCode, nCodeType);
 			// Printing goes through LPT1, which Window_Loaded maps to this machine's ZD share with
 			// "net use".
-			this.RunCmd("copy \"" + prnFile + "\" LPT1");
+			this.PrintPrn(this.ToPrintFile);
 			// A row joins the CSV table only once the operator confirms the print and the DB
 			// insert succeeds. CurrentCount is refreshed from the DB inside CheckProcessLabel, so
 			// the check below sees the new count.
@@ -1343,7 +1343,7 @@ namespace STUnitBoxLabelMaker
 		}
 		private void RePrint_Click(object sender, RoutedEventArgs e)
 		{
-			this.PrintPrn(Environment.CurrentDirectory + "\\toPrint.prn");
+			this.PrintPrn(this.ToPrintFile);
 		}
 		private void GetYearCode()
 		{
