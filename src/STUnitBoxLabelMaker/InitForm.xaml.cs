@@ -64,7 +64,7 @@ namespace STUnitBoxLabelMaker
             // one-digit code for 1.
             using (StreamWriter sw = new StreamWriter(mainWindow.UnitboxSNFile, false))
             {
-                string tmp = mainWindow.DecimalToBase33(uint.Parse(txtIndexMin.Text));
+                string tmp = mainWindow.DecimalToBase33((uint)indexMin);
                 sw.WriteLine(tmp);
             }
 
