@@ -712,7 +712,7 @@ namespace STUnitBoxLabelMaker
 								}
 								else
 								{
-									streamWriter.Write(dataRow[j].ToString());
+									streamWriter.Write(value);
 								}
 							}
 							if (j < dataTable.Columns.Count - 1)
